@@ -24,7 +24,7 @@ public static void Preflight (ProxiedViewController vc)
 	// re-awakening, then each interface subview.
 	if (vc is ProxiedWKInterfaceController) {
 		var uivc = (UIViewController) ((ProxiedUiKitObject) vc).ProxiedObject;
-		Preflight ((ProxiedUiKitObject) vc, uivc.View, awaken: true);
+		Preflight ((ProxiedUiKitObject) vc, uivc.View, awaken: false);
 		foreach (var subview in ((ProxiedWKInterfaceController) vc).Subviews)
 			Preflight (subview);
 	}
