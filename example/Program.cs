@@ -39,6 +39,7 @@ if (model.Error != null || model.RenderedImage == null) {
 	Console.Error.WriteLine ("Not rendered: " + model.Error);
 	return 1;
 }
-File.WriteAllBytes (args.Length > 0 ? args [0] : "design.png", model.RenderedImage);
-Console.WriteLine ($"Wrote {model.ContentSize.Width}×{model.ContentSize.Height} points at {Renderer.ScaleFactor}x to {(args.Length > 0 ? args [0] : "design.png")}");
+var path = args.Length > 0 ? args [0] : "design.png";
+File.WriteAllBytes (path, model.RenderedImage);
+Console.WriteLine ($"Wrote {model.ContentSize.Width}×{model.ContentSize.Height} points at {Renderer.ScaleFactor}x to {path}");
 return 0;
