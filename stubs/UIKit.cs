@@ -237,7 +237,11 @@ namespace UIKit {
 				return;
 			var canvas = ctx.Canvas;
 			using var layerPaint = Alpha < 1 ? new SKPaint { Color = SKColors.Black.WithAlpha ((byte) (Alpha * 255)) } : null;
-			canvas.SaveLayer (layerPaint);
+			// Only a partly transparent view needs a layer of its own to fade its tree as one.
+			if (layerPaint != null)
+				canvas.SaveLayer (layerPaint);
+			else
+				canvas.Save ();
 			if (BackgroundColor != null) {
 				using var paint = new SKPaint { Color = BackgroundColor.ToSKColor () };
 				canvas.DrawRect (Bounds.ToSKRect (), paint);
