@@ -23,8 +23,8 @@ public static void Preflight (ProxiedViewController vc)
 	// WatchKit controllers also preflight the backing UIViewController's view without
 	// re-awakening, then each interface subview.
 	if (vc is ProxiedWKInterfaceController) {
-		var uivc = (UIViewController) ((ProxiedUiKitObject) vc).ProxiedObject;
-		Preflight ((ProxiedUiKitObject) vc, uivc.View, awaken: false);
+		var uivc = (UIViewController) vc.ProxiedObject;
+		Preflight (vc, uivc.View, awaken: false);
 		foreach (var subview in ((ProxiedWKInterfaceController) vc).Subviews)
 			Preflight (subview);
 	}
@@ -93,7 +93,7 @@ static void Preflight (ProxiedUiKitObject visual, UIView view, bool awaken = tru
 			var row = visual.Parent as ProxiedWKInterfaceTableRow;
 			// A table row whose group has no subviews is drawn as a "Table Row" placeholder
 			// instead of per-element placeholders.
-			if (row != null && !((ProxiedView) row.Group).Subviews.Any())
+			if (row != null && !row.Group.Subviews.Any())
 				imgView.Image = ImageResourceManager.DrawWKInterfaceGroupPlaceholder (imgView.Frame.Size, "Table Row");
 			else {
 				if (visual is ProxiedWKInterfaceGroup && !((ProxiedView) visual).Subviews.Any ())
@@ -393,7 +393,7 @@ static void Preprocess (ProxiedUiKitObject model, SimulatedMetricsContainer metr
 		
 		// some APIs can let us determine if tab bar is translucent, non-public and not needed.
 		if (!NativeExtensions.ApplicationUsesLegacyUI)
-			tabBarController.TabBar.Translucent = ((SimulatedBarMetrics) metrics.TabBarMetrics).IsTranslucent;
+			tabBarController.TabBar.Translucent = metrics.TabBarMetrics.IsTranslucent;
 		
 		if (vcModel != null)
 			vcModel.BottomBarFrame = tabBarController.TabBar.Frame.ToRectangleF ();
@@ -408,7 +408,7 @@ static void Preprocess (ProxiedUiKitObject model, SimulatedMetricsContainer metr
 		if (vcModel != null) {
 			vcModel.TopBarFrame = navBarFrame.ToRectangleF ();
 			if (vcModel.NavigationItem != null)
-				((VisualObject)vcModel.NavigationItem).SetFrame (vcModel.TopBarFrame);
+				vcModel.NavigationItem.SetFrame (vcModel.TopBarFrame);
 		}
 	}
 	
@@ -622,7 +622,7 @@ static CGRect SetDesiredFrame (ProxiedUiKitObject model, SimulatedMetricsContain
 		parent.SetFrame (new RectangleF (parent.Frame.Location, screenSize.Size.ToSizeF ()));
 	}
 	// The window is resized to the screen, and capture and layout then use this size.
-	window.Frame = new CoreGraphics.CGRect (window.Frame.Location, screenSize.Size);
+	window.Frame = new CGRect (window.Frame.Location, screenSize.Size);
 	return viewSize;
 }
 
@@ -645,7 +645,7 @@ static void EmbedViewController (ProxiedUiKitObject vcModel, CGRect viewSize, UI
 			navigationController.TabBarItem = parsedController.TabBarItem;
 			
 			window.RootViewController = tabBarController;
-			((UIViewController) window.RootViewController).View.Frame = parsedController.View.Frame;
+			window.RootViewController.View.Frame = parsedController.View.Frame;
 		
 			// Hmm, this seems to cause the navigation bar to render as black, but not when we reassign the
 			// TabBarItem... This could all just be a weird rendering bug though. Leaving it be for now.
@@ -654,7 +654,7 @@ static void EmbedViewController (ProxiedUiKitObject vcModel, CGRect viewSize, UI
 		} else if (tabBarController != null) {
 			// parsedView inside tabbar inside window
 			window.RootViewController = tabBarController;
-			((UIViewController) window.RootViewController).View.Frame = parsedController.View.Frame;
+			window.RootViewController.View.Frame = parsedController.View.Frame;
 			
 			// HACK: For some reason, we can't set a custom TabBarItem from within AddChildViewController
 			var tbi = parsedController.TabBarItem;
@@ -670,7 +670,7 @@ static void EmbedViewController (ProxiedUiKitObject vcModel, CGRect viewSize, UI
 		} else if (navigationController != null) {
 			// parsedView inside navigation inside window
 			window.RootViewController = navigationController;
-			((UIViewController) window.RootViewController).View.Frame = parsedController.View.Frame;
+			window.RootViewController.View.Frame = parsedController.View.Frame;
 			
 			// Same thing as the tabbar thing. Same believed fix.
 			navigationController.PushViewController (parsedController, false);
@@ -709,7 +709,7 @@ static void EmbedViewController (ProxiedUiKitObject vcModel, CGRect viewSize, UI
 			wnc.NavigationBar.Frame = new CGRect (navFrame.X, navFrame.Y, viewSize.Width, navFrame.Height);
 		}
 	} catch (Exception ex) {
-		((ModelObject)vcModel).SetError (ex);
+		vcModel.SetError (ex);
 		// On any embedding failure, the error is recorded and embedding is retried with an error
 		// placeholder controller in the same containers. If the placeholder also throws, this
 		// recurses again without bound.
