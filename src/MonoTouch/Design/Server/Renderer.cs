@@ -250,10 +250,10 @@ static bool TryRender (UIView view, CGContext ctx, ref Exception error)
 			getsVisible = true;
 			view.Alpha = 1;
 		}
-		var renderred = TryRender (view.Layer, ctx, ref error);
+		var rendered = TryRender (view.Layer, ctx, ref error);
 		if (getsVisible)
 			view.Alpha = 0;
-		return renderred;
+		return rendered;
 	}
 }
 
@@ -467,7 +467,7 @@ static CGRect GetScreenSize (ProxiedUiKitObject model, SimulatedMetricsContainer
 	
 	var screenSize = GetDefaultScreenSize (model, out renderAsPad);
 	var doc = model.Storyboard;
-	var doc2 = doc == null ? null : doc.DefaultSimulatedMetrics;
+	var defaultMetrics = doc == null ? null : doc.DefaultSimulatedMetrics;
 	
 	var reportedLandscape = metrics.Orientation != null && !metrics.Orientation.IsPortrait;
 	
@@ -487,15 +487,15 @@ static CGRect GetScreenSize (ProxiedUiKitObject model, SimulatedMetricsContainer
 		default: screenSize = GetDefaultScreenSize (model, out renderAsPad); break;
 		}
 	} else if (metrics.Destination is SimulatedFreeformSizeMetrics) {
-		var seenType = (SimulatedFreeformSizeMetrics) metrics.Destination;
+		var freeform = (SimulatedFreeformSizeMetrics) metrics.Destination;
 		
 		var view = model is ProxiedViewController ? ((ProxiedViewController) model).View : model as ProxiedView;
 		
 		// A freeform size of zero falls back to the view's frame, adjusted for bars. With a
 		// 20-point status bar and a 44-point top bar, both non-translucent, Y moves up 64 and
 		// Height grows by 64 plus any opaque bottom bar.
-		if (!seenType.Size.IsEmpty) {
-			screenSize = new RectangleF (PointF.Empty, seenType.Size);
+		if (!freeform.Size.IsEmpty) {
+			screenSize = new RectangleF (PointF.Empty, freeform.Size);
 		} else if (view != null) {
 			screenSize = ((UIView) view.ProxiedObject).Frame.ToRectangleF ();
 
@@ -519,8 +519,8 @@ static CGRect GetScreenSize (ProxiedUiKitObject model, SimulatedMetricsContainer
 		// A split-view detail size defers to the document default unless that default is also
 		// split-view detail, which avoids endless recursion. Orientation is then taken as already
 		// applied.
-		if (doc2 != null && !(doc2.Destination is SimulatedSplitViewDetailSizeMetrics)) {
-			screenSize = GetScreenSize (model, doc2, out renderAsPad).ToRectangleF ();
+		if (defaultMetrics != null && !(defaultMetrics.Destination is SimulatedSplitViewDetailSizeMetrics)) {
+			screenSize = GetScreenSize (model, defaultMetrics, out renderAsPad).ToRectangleF ();
 			reportedLandscape = false;
 		} else if (model.TargetRuntime == DeviceFamily.AppleTV) {
 			screenSize = appleTVDetail;
@@ -528,8 +528,8 @@ static CGRect GetScreenSize (ProxiedUiKitObject model, SimulatedMetricsContainer
 			screenSize = renderAsPad ? iPad : iPhoneLong;
 		}
 	} else if (metrics.Destination is SimulatedSplitViewMasterSizeMetrics) {
-		if (doc2 != null && !(doc2.Destination is SimulatedSplitViewMasterSizeMetrics)) {
-			screenSize = GetScreenSize (model, doc2, out renderAsPad).ToRectangleF ();
+		if (defaultMetrics != null && !(defaultMetrics.Destination is SimulatedSplitViewMasterSizeMetrics)) {
+			screenSize = GetScreenSize (model, defaultMetrics, out renderAsPad).ToRectangleF ();
 			// On iPad the master column is 320 points wide at the document's full height.
 			if (renderAsPad)
 				screenSize.Width = 320;
@@ -558,11 +558,11 @@ static CGRect GetScreenSize (ProxiedUiKitObject model, SimulatedMetricsContainer
 	// WatchKit scroll content can be taller than the screen, so the height grows to the content
 	// height plus the top inset and never shrinks.
 	if (watchKit) {
-		UIScrollView svController = null;
+		UIScrollView scrollView = null;
 		if (controller != null) 
-			svController = controller.View as UIScrollView;
-		if (svController != null) {
-			var height = (float)(svController.ContentSize.Height + svController.ContentInset.Top);
+			scrollView = controller.View as UIScrollView;
+		if (scrollView != null) {
+			var height = (float)(scrollView.ContentSize.Height + scrollView.ContentInset.Top);
 			screenSize.Height = Math.Max (screenSize.Height, height);
 		}
 	}
