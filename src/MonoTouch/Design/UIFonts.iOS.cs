@@ -11,8 +11,7 @@ namespace MonoTouch.Design {
 			get 
             { 
                 // This value is fixed and does not depend on the device or the OS version.
-                nfloat ret = 29;
-                return ret;
+                return 29;
             }
 		}
 	}
